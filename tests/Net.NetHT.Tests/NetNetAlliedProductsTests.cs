@@ -193,12 +193,19 @@ namespace Net.NetHT.Tests
             }
             Scalar("INSERT INTO WAUser (UserId, GroupId, EMailId) VALUES (@p0, 'G1', @p1)", strUserId, Convert.ToBase64String(compressed.ToArray()));
 
+            // A third hand-off too: each one's calls to LiveZilla must give their connection back.
             string strLocation = null;
-            string strTracked = Appended(Path.Combine(ROOT, ".run", "livezilla-track.log"), () => strLocation = Location(HandOff(1010)));
+            string strTracked = Appended(Path.Combine(ROOT, ".run", "livezilla-track.log"), () =>
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    strLocation = Location(HandOff(1010));
+                }
+            });
             Assert.Equal(ConfigManager.LIVEZILLA_SUPPORT_URL + "/chat.php??en=" + Convert.ToBase64String(Encoding.UTF8.GetBytes(strUserId))
                 + "&ee=" + Convert.ToBase64String(arrEMail) + "&amp;mp=1?UserID=" + strUserId + "&UserCode=D1&GroupId=G1&Product=&Key=TOK1"
                 + "&OCTokenID=TOK1&DealerCode=D1&GroupCode=GC1&ManagerId=M1&FromSL=1&MenuId=1010&Encrypt=1", strLocation);
-            Assert.Contains("request=track", strTracked);
+            Assert.Equal(3, strTracked.Split('\n').Count(strLine => strLine.Contains("request=track")));
         }
     }
 }

@@ -602,6 +602,7 @@ public partial class NetNetAlliedProducts : FT.BasePageUI
                     {
                         HttpWebRequest req = (HttpWebRequest)WebRequest.Create(ConfigManager.LIVEZILLA_SUPPORT_URL + "/server.php?request=track&output=jcrpt&nse=\"" + (new Random()).Next());
                         HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+                        resp.Close();
                     }
                     catch (Exception)
                     {
