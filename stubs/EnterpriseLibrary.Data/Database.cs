@@ -2,7 +2,6 @@
 // package registry here serves. It holds only the members that the project calls, and runs the named
 // stored procedure for real on MariaDB through MySqlConnector: CALL name(@p0, @p1, ...) with the values in order.
 using System.Configuration;
-using System.Data;
 using System.Linq;
 using MySqlConnector;
 
@@ -39,20 +38,14 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         }
 
         /// <summary>
-        /// The rows of the procedure; disposing the reader closes its connection.
+        /// The first column of the procedure's first row; null when it has no row.
         /// </summary>
-        public IDataReader ExecuteReader(string storedProcedureName, params object[] parameterValues)
+        public object ExecuteScalar(string storedProcedureName, params object[] parameterValues)
         {
-            MySqlConnection connection = new MySqlConnection(connectionString);
-            try
+            using (MySqlConnection connection = new MySqlConnection(connectionString))
             {
                 connection.Open();
-                return CreateCommand(connection, storedProcedureName, parameterValues).ExecuteReader(CommandBehavior.CloseConnection);
-            }
-            catch
-            {
-                connection.Dispose();
-                throw;
+                return CreateCommand(connection, storedProcedureName, parameterValues).ExecuteScalar();
             }
         }
 

@@ -12,13 +12,15 @@ namespace FT.TradingBL
         /// <summary>
         /// The user's login id.
         /// </summary>
-        public string UserName { get; private set; }
+        public string UserName
+        {
+            get { return UserId; }
+        }
 
         public User(string strUserId, string strGroupId, string strUserCode, string strGroupCode, string strOCToken, string strProduct, bool bLoad)
         {
             UserId = strUserId;
             GroupId = strGroupId;
-            UserName = strUserId;
         }
     }
 }

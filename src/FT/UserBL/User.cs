@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using FT.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
@@ -11,20 +10,14 @@ namespace FT.UserBL
     public class User
     {
         /// <summary>
-        /// The e-mail as stored: compressed (GenericMethods.UnCompress).
+        /// The e-mail as stored: compressed (GenericMethods.UnCompress); empty when there is no record.
         /// </summary>
         public string EMailId { get; private set; }
 
         public User(string strUserId, string strGroupId)
         {
             Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-            using (IDataReader reader = db.ExecuteReader("stp_WAGetUser", strUserId, strGroupId))
-            {
-                if (reader.Read())
-                {
-                    EMailId = Convert.ToString(reader["EMailId"]);
-                }
-            }
+            EMailId = Convert.ToString(db.ExecuteScalar("stp_WAGetUser", strUserId, strGroupId));
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using FT.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
@@ -17,13 +16,7 @@ namespace FT.iNetNet
             try
             {
                 Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-                using (IDataReader reader = db.ExecuteReader("stp_WAGetDietSession", strUserId, strGroupId))
-                {
-                    if (reader.Read())
-                    {
-                        strSessionId = Convert.ToString(reader["SessionId"]);
-                    }
-                }
+                strSessionId = Convert.ToString(db.ExecuteScalar("stp_WAGetDietSession", strUserId, strGroupId));
             }
             catch (Exception ex)
             {
