@@ -177,6 +177,7 @@ namespace Net.NetHT.Tests
             string[] arrSent = { "UserID", "GroupId", "UserCode", "GroupCode", "OCTokenID", "ManagerId", "AliasID", "DealerCode" };
             Assert.Equal(arrValues.Concat(new[] { "D1" }), arrSent.Select(strName => CommonMethods.Decryption(Parameter(strLocation, strName), 512)));
             Assert.Equal("TOK1", Parameter(strLocation, "Key"));
+            Assert.NotEqual(Parameter(strLocation, "UserCode"), Parameter(strLocation, "DealerCode"));
 
             strLocation = Location("MenuId=12&" + strQuery);
             Assert.Equal(arrValues.Concat(new[] { "D1" }), arrSent.Select(strName => Parameter(strLocation, strName)));
