@@ -215,9 +215,7 @@ public partial class NetNetAlliedProducts : FT.BasePageUI
             }
                 #endregion
 
-            string strEncryptedQryString = GetEncryptedPGQueryString(sQryString);
-
-            sQryString = strEncryptedQryString;
+            sQryString = GetEncryptedPGQueryString(sQryString);
         }
         catch (Exception e)
         {
@@ -284,7 +282,7 @@ public partial class NetNetAlliedProducts : FT.BasePageUI
                 ErrorLog.WriteLog("NetNetAlliedProducts.aspx", "PageLoad:", "QueryString: " + Convert.ToString(base.Request.QueryString));
                 if (base.Request.QueryString["MenuId"] != null)
                 {
-                    nMenuId = Convert.ToInt32(Convert.ToString(base.Request.QueryString["MenuId"]));
+                    nMenuId = Convert.ToInt32(base.Request.QueryString["MenuId"]);
                 }
 
                 if (base.Request.QueryString["UserID"] != null)
@@ -338,11 +336,11 @@ public partial class NetNetAlliedProducts : FT.BasePageUI
                 // added as a workaround for receiving form parameters
                 // which maps to query params in iFrame.Net.Net
                 // ideally form params have to redirect to this page and processed but couldn't find anyway to do it
-                LogWriter.WriteLog("NetNetAlliedProducts.aspx", "Page_Load", "Request: " + string.Join("|", new object[] { nform }), "BackOffice");
-                ErrorLog.WriteLog("NetNetAlliedProducts.aspx", "Page_Load", "Request: " + string.Join("|", new object[] { nform }));
+                LogWriter.WriteLog("NetNetAlliedProducts.aspx", "Page_Load", "Request: " + string.Join("|", nform), "BackOffice");
+                ErrorLog.WriteLog("NetNetAlliedProducts.aspx", "Page_Load", "Request: " + string.Join("|", nform));
 
                 if (nform["MenuId"] != null)
-                    nMenuId = Convert.ToInt32(Convert.ToString(nform["MenuId"].Trim()));
+                    nMenuId = Convert.ToInt32(nform["MenuId"].Trim());
                 if (nform["UserID"] != null)
                     strUserID = nform["UserID"].Trim();
                 else
@@ -559,7 +557,7 @@ public partial class NetNetAlliedProducts : FT.BasePageUI
                         FT.UserBL.User usr = new FT.UserBL.User(strUserID, strGroupId);
                         if (usr != null)
                         {
-                            if ((usr.EMailId != null) && (Convert.ToString(usr.EMailId) != ""))
+                            if ((usr.EMailId != null) && (usr.EMailId != ""))
                             {
                                 strEmailId = GenericMethods.UnCompress(usr.EMailId);
                             }
