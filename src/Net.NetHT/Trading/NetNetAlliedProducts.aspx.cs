@@ -567,14 +567,14 @@ public partial class NetNetAlliedProducts : FT.BasePageUI
                     {
                     }
 
-                    string str = "2";
+                    string strChatStatus = "2";
                     try
                     {
                         HttpWebRequest req = (HttpWebRequest)WebRequest.Create(ConfigManager.LIVEZILLA_SUPPORT_URL + "/docs/ChatStatus.php");
                         HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
                         Stream stream = resp.GetResponseStream();
                         StreamReader reader = new StreamReader(stream);
-                        str = reader.ReadToEnd();
+                        strChatStatus = reader.ReadToEnd();
 
 
                         if (stream != null)
@@ -588,7 +588,7 @@ public partial class NetNetAlliedProducts : FT.BasePageUI
 
 
                     strURL = ConfigManager.LIVEZILLA_SUPPORT_URL + "/chat.php?";
-                    if (str == "0")
+                    if (strChatStatus == "0")
                     {
                         Base64Encoder b64enc = new Base64Encoder();
                         strURL = strURL + "?en=" + b64enc.GetEncodedString(objUser.UserName);
